@@ -162,13 +162,21 @@ public class JobTests
     }
 
     [Fact]
-    public void LeftAndRightChangeTheMusicVolume()
+    public void LeftAndRightChangeTheMusicVolumeFromZeroToHundred()
     {
         using (GameRun run = new GameRun().Started())
         {
             run.Press(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadRight);
             Assert.Equal(60, run.Get<int>("musicVolume"));
             Assert.Equal(.6f, MediaPlayer.Volume, 3);
+
+            // it stops at 100 and at 0
+            for (int i = 0; i < 5; i++)
+                run.Press(Buttons.DPadRight);
+            Assert.Equal(100, run.Get<int>("musicVolume"));
+            for (int i = 0; i < 11; i++)
+                run.Press(Buttons.DPadLeft);
+            Assert.Equal(0, run.Get<int>("musicVolume"));
         }
     }
 

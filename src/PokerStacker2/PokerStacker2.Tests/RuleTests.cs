@@ -149,7 +149,7 @@ public class RuleTests
     }
 
     [Fact]
-    public void MenuSelectionWrapsAndTheVolumeStopsAtItsEnds()
+    public void MenuSelectionWrapsAround()
     {
         using (GameRun run = new GameRun().Started())
         {
@@ -157,14 +157,6 @@ public class RuleTests
             Assert.Equal(5, run.Get<int>("menuItemSelected"));
             run.Press(Buttons.DPadDown);
             Assert.Equal(0, run.Get<int>("menuItemSelected"));
-
-            run.Press(Buttons.DPadDown, Buttons.DPadDown, Buttons.DPadDown);
-            for (int i = 0; i < 6; i++)
-                run.Press(Buttons.DPadRight);
-            Assert.Equal(100, run.Get<int>("musicVolume"));
-            for (int i = 0; i < 11; i++)
-                run.Press(Buttons.DPadLeft);
-            Assert.Equal(0, run.Get<int>("musicVolume"));
         }
     }
 }
