@@ -157,7 +157,8 @@ namespace PokerStacker2
             // Check to see whether the save exists.
             if (!File.Exists(filename))
             {
-                // If not, do nothing.
+                // If not, dispose the container and do nothing more.
+                container.Dispose();
                 return;
             }
 
