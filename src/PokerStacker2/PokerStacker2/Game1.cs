@@ -46,7 +46,7 @@ namespace PokerStacker2
         private Texture2D goalPostTexture;
         private Texture2D menuScreenBackground;
         private Texture2D faceDownDeck;
-        private Texture2D spashScreenBackground;
+        private Texture2D splashScreenBackground;
         private Texture2D confirmationBoxTexture;
         private Texture2D levelUpTexture;
         private Texture2D gameOverTexture;
@@ -166,7 +166,7 @@ namespace PokerStacker2
             goalPostTexture = Content.Load<Texture2D>("GoalPosts");
             instructionsTexture = Content.Load<Texture2D>("Instructions");
             creditsTexture = Content.Load<Texture2D>("Credits");
-            spashScreenBackground = Content.Load<Texture2D>("SplashBackground");
+            splashScreenBackground = Content.Load<Texture2D>("SplashBackground");
             menuScreenBackground = Content.Load<Texture2D>("MenuBackground");
             confirmationBoxTexture = Content.Load<Texture2D>("ConfirmationBox");
             faceDownDeck = Content.Load<Texture2D>("Deck");
@@ -1615,7 +1615,7 @@ namespace PokerStacker2
             switch (state)
             {
                 case gameState.splashScreen:
-                    spriteBatch.Draw(spashScreenBackground, viewportRect, Color.White);
+                    spriteBatch.Draw(splashScreenBackground, viewportRect, Color.White);
                     DrawPulsingText("Press Start", 825, 125, gameTime, true);
                     break;
                 case gameState.menuScreen:
