@@ -19,7 +19,7 @@ namespace PokerStacker2
         protected float expandTimer = 0f;
         protected float expandInterval = 8f;
         protected Vector2 origin;
-        protected int currentFrame = 15;
+        protected int currentFrame = NUM_FRAMES;
         public bool expanding;
 
         public Bubble(ContentManager Content)

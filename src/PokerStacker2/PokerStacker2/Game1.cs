@@ -73,7 +73,7 @@ namespace PokerStacker2
         private List<BlockObject> deckBlocks = new List<BlockObject>();
 
         // This grid maintains all of the blocks, starting at the bottom
-        private BlockObject[,] staticBlocks = new BlockObject[5, 7];
+        private BlockObject[,] staticBlocks = new BlockObject[5, NUM_ROWS];
 
         private Chips chips;
         private Bubble hintBubble;
@@ -314,7 +314,7 @@ namespace PokerStacker2
 
                 // Evaluate when there are 4 cards in a row on the board. Start trying to hint at a good hand.
                 int fullRow = -1;
-                for (int i = 0; fullRow < 0 && i < 7; i++)
+                for (int i = 0; fullRow < 0 && i < NUM_ROWS; i++)
                 {
                     int blockCount = 0;
                     for (int j = 0; j < 5; j++)
@@ -563,7 +563,7 @@ namespace PokerStacker2
                         {
                             if (block_x > 0)
                             {
-                                if (new_y >= 7 || staticBlocks[block_x - 1, new_y] == null)
+                                if (new_y >= NUM_ROWS || staticBlocks[block_x - 1, new_y] == null)
                                 {
                                     movingBlock.position.X--;
                                 }
@@ -968,7 +968,7 @@ namespace PokerStacker2
             rowsUntilLevelUp = ROWS_PER_LEVEL;
             level++;
             soundList["Clapping"].Play();
-            RemoveAdditionalRow(7);
+            RemoveAdditionalRow(NUM_ROWS);
             state = gameState.levelUp;
 
             switch (level)
