@@ -88,7 +88,7 @@ namespace PokerStacker2
             realPosition.X = 528 + (position.X * 70);
             realPosition.Y = 585 - (position.Y * 70);
             spriteBatch.Draw(sprite, realPosition, null, Color.White, 0f,
-                origin, new Vector2((float)Math.Abs(currentFrame) / (float)NUM_FRAMES, 1.0f), SpriteEffects.None, 0f);
+                origin, new Vector2((float)Math.Abs(currentFrame) / NUM_FRAMES, 1.0f), SpriteEffects.None, 0f);
         }
 
 

@@ -81,7 +81,7 @@ namespace PokerStacker2
             if (text != "")
             {
                 spriteBatch.Draw(sprite, position, null, Color.White, 0f,
-                origin, ((float)(NUM_FRAMES - currentFrame) / (float)NUM_FRAMES), SpriteEffects.None, 0f);
+                origin, (float)(NUM_FRAMES - currentFrame) / NUM_FRAMES, SpriteEffects.None, 0f);
                 if (currentFrame == 0)
                     spriteBatch.DrawString(boldFont, text, textPosition, Color.Black);
             }

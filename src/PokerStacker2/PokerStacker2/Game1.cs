@@ -183,11 +183,11 @@ namespace PokerStacker2
             {
                 MediaPlayer.Play(myMusic);
             }
-            MediaPlayer.Volume = ((float)musicVolume / (float)100);
+            MediaPlayer.Volume = musicVolume / 100f;
 
             // sound effects
             soundList.Add("tick", new SoundClass(Content.Load<SoundEffect>(@"Sounds/sound6")));
-            soundList["tick"].si.Volume = (float).4;
+            soundList["tick"].si.Volume = .4f;
 
             soundList.Add("pop", new SoundClass(Content.Load<SoundEffect>(@"Sounds/bottle_pop_2")));
             soundList.Add("sigh", new SoundClass(Content.Load<SoundEffect>(@"Sounds/sigh")));
@@ -432,7 +432,7 @@ namespace PokerStacker2
                         musicVolume -= 10;
                         if (musicVolume < 0)
                             musicVolume = 0;
-                        MediaPlayer.Volume = ((float)musicVolume / (float)100);
+                        MediaPlayer.Volume = musicVolume / 100f;
                     }
                 }
                 else if (controller.right)
@@ -442,7 +442,7 @@ namespace PokerStacker2
                         musicVolume += 10;
                         if (musicVolume > 100)
                             musicVolume = 100;
-                        MediaPlayer.Volume = ((float)musicVolume / (float)100);
+                        MediaPlayer.Volume = musicVolume / 100f;
                     }
                 }
                 else if (controller.back && gameInProgress == true)
