@@ -907,8 +907,7 @@ namespace PokerStacker2
         /// </summary>
         public void ShiftRowsDown(int inRow)
         {
-            int j = 0;
-            for (; j < 5; j++)
+            for (int j = 0; j < 5; j++)
             {
                 if (staticBlocks[j, inRow] != null)
                 {
@@ -920,8 +919,7 @@ namespace PokerStacker2
             }
             for (int i = inRow; i < NUM_ROWS - 1; i++)
             {
-                j = 0;
-                for (; j < 5; j++)
+                for (int j = 0; j < 5; j++)
                 {
                     staticBlocks[j, i] = staticBlocks[j, i + 1];
                     if (staticBlocks[j, i] != null)
@@ -934,8 +932,7 @@ namespace PokerStacker2
                 frozenRows[i] = frozenRows[i + 1];
                 rowTotals[i] = rowTotals[i + 1];
             }
-            j = 0;
-            for (; j < 5; j++)
+            for (int j = 0; j < 5; j++)
             {
                 staticBlocks[j, NUM_ROWS - 1] = null;
             }
@@ -1167,8 +1164,7 @@ namespace PokerStacker2
             BlockObject lastCard = movingBlock;
 
             bubbleSort(hand);
-            string hintString = "";
-            hintString = EvaluateForTip(hand, lastCard);
+            string hintString = EvaluateForTip(hand, lastCard);
             if (hintString != "")
             {
                 hintBubble.NewTip(hintString);
@@ -1374,8 +1370,7 @@ namespace PokerStacker2
             double seconds = gameTime.TotalGameTime.TotalSeconds;
             float sin = (float)Math.Sin(seconds * 6) + 1.0f;
             float scale = 1 + sin * 0.05f;
-            Vector2 origin = new Vector2(0, 0);
-            spriteBatch.DrawString(bigFont, inString, new Vector2(x, y), Color.Yellow, 0, origin, scale, SpriteEffects.None, 0);
+            spriteBatch.DrawString(bigFont, inString, new Vector2(x, y), Color.Yellow, 0, Vector2.Zero, scale, SpriteEffects.None, 0);
         }
 
         public void Draw3dText(string inString, int x, int y, Color textColor, bool big)
@@ -1452,8 +1447,7 @@ namespace PokerStacker2
                 if (rowTotals[i] != "")
                 {
                     Vector2 burstPos = new Vector2(493, 620 - (i + 1) * 70);
-                    string burstString = rowTotals[i];
-                    spriteBatch.Draw(burstTextures[burstString], burstPos, Color.White);
+                    spriteBatch.Draw(burstTextures[rowTotals[i]], burstPos, Color.White);
                 }
             }
             hintBubble.Draw(spriteBatch);

@@ -115,8 +115,7 @@ namespace PokerStacker2
         private void DoActualSave()
         {
             // Create the data to save.
-            SaveStruct data;
-            data = new SaveStruct();
+            SaveStruct data = new SaveStruct();
             data.nameArray = nameArray;
             data.scoreArray = scoreArray;
 
