@@ -1187,8 +1187,8 @@ namespace PokerStacker2
             }
             if (numBlocks == 5)
             {
-                int j = EvaluatePokerHand(inRow);
-                if (j == 0)
+                int handScore = EvaluatePokerHand(inRow);
+                if (handScore == 0)
                 {
                     frozenRows[inRow] = true;
                     for (i = 0; i < 5; i++)
@@ -1208,7 +1208,7 @@ namespace PokerStacker2
                     {
                         rowTimers[inRow] = 2000;
                     }
-                    score += j;
+                    score += handScore;
                     chips.SetValue(score);
                     rowsUntilLevelUp--;
                     if (rowsUntilLevelUp == 0)
