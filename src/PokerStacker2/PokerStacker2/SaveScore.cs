@@ -94,8 +94,7 @@ namespace PokerStacker2
                 {
                     // Otherwise, display the storage selector asynchronously.
                     device = null;
-                    Microsoft.Xna.Framework.GamerServices.
-                        Guide.BeginShowStorageDeviceSelector(LoadFromDevice, null);
+                    Guide.BeginShowStorageDeviceSelector(LoadFromDevice, null);
                 }
             }
         }// end load
@@ -103,8 +102,7 @@ namespace PokerStacker2
         private void SaveToDevice(IAsyncResult result)
         {
             // Get the selected storage device, if any.
-            device = Microsoft.Xna.Framework.GamerServices.
-                Guide.EndShowStorageDeviceSelector(result);
+            device = Guide.EndShowStorageDeviceSelector(result);
             // If we got a device, save the data.
             if (device != null && device.IsConnected)
             {
@@ -137,8 +135,7 @@ namespace PokerStacker2
         private void LoadFromDevice(IAsyncResult result)
         {
             // Get the selected storage device, if any.
-            device = Microsoft.Xna.Framework.GamerServices.
-                Guide.EndShowStorageDeviceSelector(result);
+            device = Guide.EndShowStorageDeviceSelector(result);
 
             // If we got a device, load the data.
             if (device != null && device.IsConnected)
