@@ -4,8 +4,8 @@ using Microsoft.Xna.Framework.Media;
 using PokerStacker2;
 using Xunit;
 
-// One test for each job of the game, played through Game1 as the program runs it
-public class JobTests
+// One test for each thing the game offers a player, played through Game1 as the program runs it
+public class PlayTests
 {
     [Fact]
     public void StartLoadsEveryAssetAndStartOpensTheMenu()
