@@ -182,8 +182,8 @@ namespace PokerStacker2
                 rightTime = 0;
             }
 
-            previousGamePad = GamePad.GetState(player);
-            previousKeyboardState = Keyboard.GetState();
+            previousGamePad = gamePad;
+            previousKeyboardState = keyboard;
 
 
             if (enableRumble == true)
